@@ -77,20 +77,12 @@ def force_close(proc, db, doc_no, user, trans_type):
 
 
 def dispatch_and_forward(proc, db, doc_no, user, factor, trans_type, date):
-    row = find(db, doc_no, trans_type)
-    problems = []
-    if row is None:
-        problems.append("Document " + doc_no + " of type " + trans_type + " does not exist.")
-    elif row[0] != "S":
-        problems.append("Document " + doc_no + " is not submitted.")
-    elif factor not in ("1", "-1"):
-        problems.append("Factor must be 1 or -1.")
-    if problems:
-        return answer(proc, doc_no, problems)
-    db.execute("UPDATE Documents SET DispatchDate = ?, LastEditedBy = ?, LastEditedDate = datetime('now') "
-               "WHERE DocNumber = ? AND TransType = ?",
-               (date if factor == "1" else None, user, doc_no, trans_type))
-    return []
+    problems = change_status(proc, db, doc_no, user, factor, trans_type,
+                             {"1": ("S", "S", "submitted"), "-1": ("S", "S", "submitted")})
+    if not problems:
+        db.execute("UPDATE Documents SET DispatchDate = ? WHERE DocNumber = ? AND TransType = ?",
+                   (date if factor == "1" else None, doc_no, trans_type))
+    return problems
 
 
 def generate_prjo(proc, db, doc_no, user):

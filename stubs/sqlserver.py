@@ -25,10 +25,10 @@ class ProcedureError(Exception):
 
 # ---- the procedures ---------------------------------------------------------------------------
 # Each takes the database and its arguments as strings and returns its Msg rows: none when it
-# succeeds, else a row naming the procedure and the document, then a row per problem.
+# succeeds, else a row per problem, each led by the procedure's name.
 
-def answer(proc, doc, problems):
-    return [proc + ": " + doc] + problems if problems else []
+def answer(proc, problems):
+    return [proc + ": " + problem for problem in problems]
 
 
 def find(db, doc_no, trans_type):
@@ -44,20 +44,20 @@ def set_status(db, doc_no, trans_type, status, user):
 def validate(proc, db, doc_no, trans_type):
     row = find(db, doc_no, trans_type)
     if row is None:
-        return answer(proc, doc_no, ["Document " + doc_no + " of type " + trans_type + " does not exist."])
-    return answer(proc, doc_no, ["Document " + doc_no + " is closed."] if row[0] == "C" else [])
+        return answer(proc, ["Document " + doc_no + " of type " + trans_type + " does not exist."])
+    return answer(proc, ["Document " + doc_no + " is closed."] if row[0] == "C" else [])
 
 
 def change_status(proc, db, doc_no, user, factor, trans_type, steps):
     """steps maps a factor to (status it needs, status it sets, name of the needed status)."""
     row = find(db, doc_no, trans_type)
     if row is None:
-        return answer(proc, doc_no, ["Document " + doc_no + " of type " + trans_type + " does not exist."])
+        return answer(proc, ["Document " + doc_no + " of type " + trans_type + " does not exist."])
     if factor not in steps:
-        return answer(proc, doc_no, ["Factor must be 1 or -1."])
+        return answer(proc, ["Factor must be 1 or -1."])
     needed, new, name = steps[factor]
     if row[0] != needed:
-        return answer(proc, doc_no, ["Document " + doc_no + " is not " + name + "."])
+        return answer(proc, ["Document " + doc_no + " is not " + name + "."])
     set_status(db, doc_no, trans_type, new, user)
     return []
 
@@ -89,15 +89,15 @@ def generate_prjo(proc, db, doc_no, user):
     updated = db.execute("UPDATE Documents SET PRJOUpdatedBy = ?, LastEditedBy = ?, "
                          "LastEditedDate = datetime('now') WHERE DocNumber = ? AND Status = 'N'",
                          (user, user, doc_no)).rowcount
-    return answer(proc, doc_no, [] if updated else ["There is no open document " + doc_no + "."])
+    return answer(proc, [] if updated else ["There is no open document " + doc_no + "."])
 
 
 def auto_si(proc, db, doc_no):
     if find(db, doc_no, "SLSDRC") != ("S",):
-        return answer(proc, doc_no, ["There is no submitted delivery receipt " + doc_no + "."])
+        return answer(proc, ["There is no submitted delivery receipt " + doc_no + "."])
     if db.execute("SELECT 1 FROM Documents WHERE TransType = 'SLSINV' AND SourceDocNumber = ?",
                   (doc_no,)).fetchone():
-        return answer(proc, doc_no, ["Delivery receipt " + doc_no + " already has a sales invoice."])
+        return answer(proc, ["Delivery receipt " + doc_no + " already has a sales invoice."])
     db.execute("INSERT INTO Documents (DocNumber, TransType, Status, SourceDocNumber, LastEditedDate) "
                "VALUES (?, 'SLSINV', 'N', ?, datetime('now'))", ("SI-" + doc_no, doc_no))
     return []
@@ -107,15 +107,13 @@ def approve_forecast(proc, db, year, user, trans_type, category, version):
     updated = db.execute("UPDATE Documents SET Status = 'A', LastEditedBy = ?, LastEditedDate = datetime('now') "
                          "WHERE TransType = ? AND Year = ? AND ItemCategory = ? AND Version = ? AND Status = 'S'",
                          (user, trans_type, year, category, version)).rowcount
-    return answer(proc, "/".join((year, category, version)),
-                  [] if updated else ["There is no submitted forecast to approve."])
+    return answer(proc, [] if updated else ["There is no submitted forecast to approve."])
 
 
 def update_abp_info(proc, db, year, category, version):
     updated = db.execute("UPDATE Documents SET InABP = 1 WHERE Year = ? AND ItemCategory = ? AND Version = ? "
                          "AND Status = 'A'", (year, category, version)).rowcount
-    return answer(proc, "/".join((year, category, version)),
-                  [] if updated else ["There is no approved forecast to take into the ABP."])
+    return answer(proc, [] if updated else ["There is no approved forecast to take into the ABP."])
 
 
 PROCEDURES = {}

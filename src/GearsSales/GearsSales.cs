@@ -46,7 +46,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_validate_SalesQuotation '" + SqlText(gp._DocNo) + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -96,7 +96,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_submit_SalesQuotation '" + SqlText(gp._DocNo) + "','" + SqlText(gp._UserId) + "','" + gp._Factor + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -132,7 +132,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_validate_SalesOrder'" + SqlText(gp._DocNo) + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -184,7 +184,7 @@ namespace GearsSales
 
                 string _sp = "EXECUTE sp_submit_SalesOrder '" + SqlText(gp._DocNo) + "','" + SqlText(gp._UserId) + "','" + gp._Factor + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -221,7 +221,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_validate_DeliveryReceipt'" + SqlText(gp._DocNo) + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -273,7 +273,7 @@ namespace GearsSales
 
                 string _sp = "EXECUTE sp_submit_DeliveryReceipt '" + SqlText(gp._DocNo) + "','" + SqlText(gp._UserId) + "','" + gp._Factor + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData3(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -359,7 +359,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_validate_SalesInvoice'" + SqlText(gp._DocNo) + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -409,7 +409,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_submit_SalesInvoice '" + SqlText(gp._DocNo) + "','" + SqlText(gp._UserId) + "','" + gp._Factor + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -445,7 +445,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_validate_SalesReturn'" + SqlText(gp._DocNo) + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -497,7 +497,7 @@ namespace GearsSales
 
                 string _sp = "EXECUTE sp_submit_SalesReturn '" + SqlText(gp._DocNo) + "','" + SqlText(gp._UserId) + "','" + gp._Factor + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -584,7 +584,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_validate_SORevision'" + SqlText(gp._DocNo) + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -634,7 +634,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_submit_SORevision'" + SqlText(gp._DocNo) + "','" + SqlText(gp._UserId) + "','" + gp._Factor + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -671,7 +671,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_validate_ChangeSODueDate'" + SqlText(gp._DocNo) + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -721,7 +721,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_submit_ChangeSODueDate'" + SqlText(gp._DocNo) + "','" + SqlText(gp._UserId) + "','" + gp._Factor + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -759,7 +759,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_validate_SalesForecast'" + SqlText(gp._DocNo) + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -809,7 +809,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE sp_submit_SalesForecast'" + SqlText(gp._DocNo) + "','" + SqlText(gp._UserId) + "','" + gp._Factor + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -841,7 +841,7 @@ namespace GearsSales
             {
                 string _sp = "EXECUTE [sp_Approved_SalesForecast]'" + SqlText(year) + "','" + SqlText(gp._UserId) + "','" + SqlText(gp._TransType) + "','" + SqlText(itemcategory) + "','" + ver + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -913,7 +913,7 @@ namespace GearsSales
                 string _sp = "EXECUTE sp_ForceClose '" + SqlText(gp._DocNo) + "','" + SqlText(gp._UserId) + "','" + SqlText(gp._TransType) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
 
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -966,7 +966,7 @@ namespace GearsSales
                 string _sp = "EXECUTE sp_DispatchAndForward '" + SqlText(gp._DocNo) + "','" + SqlText(gp._UserId) + "','" + gp._Factor + "','" + SqlText(gp._TransType) + "','" + SqlText(Date) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
 
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -1006,7 +1006,7 @@ namespace GearsSales
             {
                 _sp = "EXECUTE sp_generate_PRJO '" + SqlText(gp._DocNo) + "','" + SqlText(gp._UserId) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
@@ -1043,7 +1043,7 @@ namespace GearsSales
             {
                 _sp = "EXECUTE sp_AutoSI '" + SqlText(gp._DocNo) + "'";
                 DataTable dt = RetriveData2(_sp, gp._Connection);
-                if (dt.Rows.Count > 1)
+                if (dt.Rows.Count > 0)
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {

@@ -45,8 +45,7 @@ namespace GearsSales.Tests
             Assert.Equal("tester", Column("SQ-T1", "SLSQUO", "LastEditedBy"));
 
             string msg = GSales.SalesQuotation_Submit(Param("SQ-T1", "SLSQUO"));
-            Assert.Contains("sp_submit_SalesQuotation: SQ-T1", msg);
-            Assert.Contains("Document SQ-T1 is not open.", msg);
+            Assert.Equal("sp_submit_SalesQuotation: Document SQ-T1 is not open." + Environment.NewLine, msg);
         }
 
         [Fact]
@@ -56,6 +55,7 @@ namespace GearsSales.Tests
             Assert.Equal("", GSales.SalesOrder_Validate(Param("SO-T1", "SLSORD")));
             Assert.Equal("", GSales.SalesOrder_Submit(Param("SO-T1", "SLSORD")));
             Assert.Equal("S", Column("SO-T1", "SLSORD", "Status"));
+            Assert.Equal("sp_submit_SalesOrder: Document SO-T1 is not open." + Environment.NewLine, GSales.SalesOrder_Submit(Param("SO-T1", "SLSORD")));
         }
 
         [Fact]
@@ -66,6 +66,7 @@ namespace GearsSales.Tests
             Assert.Equal("S", Column("DR-T1", "SLSDRC", "Status"));
             Assert.Equal("", GSales.DeliveryReceipt_Post(Param("DR-T1", "SLSDRC", 1, "DeliveryReceipt")));
             Assert.Equal("P", Column("DR-T1", "SLSDRC", "Status"));
+            Assert.Equal("sp_submit_DeliveryReceipt: Document DR-T1 is not open." + Environment.NewLine, GSales.DeliveryReceipt_Submit(Param("DR-T1", "SLSDRC")));
         }
 
         [Fact]
@@ -75,6 +76,7 @@ namespace GearsSales.Tests
             Assert.Equal("", GSales.SalesInvoice_Validate(Param("SI-T1", "SLSINV")));
             Assert.Equal("", GSales.SalesInvoice_Submit(Param("SI-T1", "SLSINV")));
             Assert.Equal("S", Column("SI-T1", "SLSINV", "Status"));
+            Assert.Equal("sp_submit_SalesInvoice: Document SI-T1 is not open." + Environment.NewLine, GSales.SalesInvoice_Submit(Param("SI-T1", "SLSINV")));
         }
 
         [Fact]
@@ -84,6 +86,7 @@ namespace GearsSales.Tests
             Assert.Equal("", GSales.SalesReturn_Submit(Param("SR-T1", "SLSRTN")));
             Assert.Equal("", GSales.SalesReturn_Post(Param("SR-T1", "SLSRTN", 1, "SalesReturn")));
             Assert.Equal("P", Column("SR-T1", "SLSRTN", "Status"));
+            Assert.Equal("sp_submit_SalesReturn: Document SR-T1 is not open." + Environment.NewLine, GSales.SalesReturn_Submit(Param("SR-T1", "SLSRTN")));
         }
 
         [Fact]
@@ -92,6 +95,7 @@ namespace GearsSales.Tests
             Insert("SOR-T1", "SLSREV", "N");
             Assert.Equal("", GSales.SORevision_Submit(Param("SOR-T1", "SLSREV")));
             Assert.Equal("S", Column("SOR-T1", "SLSREV", "Status"));
+            Assert.Equal("sp_submit_SORevision: Document SOR-T1 is not open." + Environment.NewLine, GSales.SORevision_Submit(Param("SOR-T1", "SLSREV")));
         }
 
         [Fact]
@@ -100,6 +104,7 @@ namespace GearsSales.Tests
             Insert("CDD-T1", "SLSCDD", "N");
             Assert.Equal("", GSales.ChangeSODueDate_Submit(Param("CDD-T1", "SLSCDD")));
             Assert.Equal("S", Column("CDD-T1", "SLSCDD", "Status"));
+            Assert.Equal("sp_submit_ChangeSODueDate: Document CDD-T1 is not open." + Environment.NewLine, GSales.ChangeSODueDate_Submit(Param("CDD-T1", "SLSCDD")));
         }
 
         [Fact]
@@ -109,6 +114,8 @@ namespace GearsSales.Tests
             Assert.Equal("", GSales.SalesForecast_Submit(Param("SF-T1", "SLSFCT")));
             Assert.Equal("", GSales.SalesForecast_Approved(Param("SF-T1", "SLSFCT"), "GEARS", 2, "2027"));
             Assert.Equal("A", Column("SF-T1", "SLSFCT", "Status"));
+            Assert.Equal("sp_submit_SalesForecast: Document SF-T1 is not open." + Environment.NewLine, GSales.SalesForecast_Submit(Param("SF-T1", "SLSFCT")));
+            Assert.Equal("sp_Approved_SalesForecast: There is no submitted forecast to approve." + Environment.NewLine, GSales.SalesForecast_Approved(Param("SF-T1", "SLSFCT"), "GEARS", 2, "2027"));
             Assert.Equal("", GSales.SalesForecast_UpdateABP(Param("SF-T1", "SLSFCT"), "2027", "GEARS", 2));
             Assert.Equal("1", Column("SF-T1", "SLSFCT", "InABP"));
         }
@@ -119,6 +126,7 @@ namespace GearsSales.Tests
             Insert("SO-T2", "SLSORD", "S");
             Assert.Equal("", GSales.ForceClose(Param("SO-T2", "SLSORD")));
             Assert.Equal("C", Column("SO-T2", "SLSORD", "Status"));
+            Assert.Equal("sp_ForceClose: Document SO-T2 is not submitted." + Environment.NewLine, GSales.ForceClose(Param("SO-T2", "SLSORD")));
         }
 
         [Fact]
@@ -127,6 +135,7 @@ namespace GearsSales.Tests
             Insert("DR-T2", "SLSDRC", "S");
             Assert.Equal("", GSales.DRDispatchForward(Param("DR-T2", "SLSDRC"), "2026-12-11"));
             Assert.Equal("2026-12-11", Column("DR-T2", "SLSDRC", "DispatchDate"));
+            Assert.Equal("sp_DispatchAndForward: Document DR-NONE of type SLSDRC does not exist." + Environment.NewLine, GSales.DRDispatchForward(Param("DR-NONE", "SLSDRC"), "2026-12-11"));
         }
 
         [Fact]
@@ -135,6 +144,7 @@ namespace GearsSales.Tests
             Insert("SO-T3", "SLSORD", "N");
             Assert.Equal("", GSales.GeneratePRJO(Param("SO-T3", "SLSORD")));
             Assert.Equal("tester", Column("SO-T3", "SLSORD", "PRJOUpdatedBy"));
+            Assert.Equal("sp_generate_PRJO: There is no open document SO-NONE." + Environment.NewLine, GSales.GeneratePRJO(Param("SO-NONE", "SLSORD")));
         }
 
         [Fact]
@@ -144,6 +154,7 @@ namespace GearsSales.Tests
             Assert.Equal("", GSales.AutoCreateSI(Param("DR-T3", "SLSDRC")));
             DataTable invoices = Sql("SELECT Status FROM Documents WHERE TransType = 'SLSINV' AND SourceDocNumber = 'DR-T3'");
             Assert.Equal("N", Assert.Single(invoices.Rows.Cast<DataRow>())[0]);
+            Assert.Equal("sp_AutoSI: Delivery receipt DR-T3 already has a sales invoice." + Environment.NewLine, GSales.AutoCreateSI(Param("DR-T3", "SLSDRC")));
         }
 
         [Fact]
@@ -161,7 +172,10 @@ namespace GearsSales.Tests
         public void ValidatingAMissingDocumentReturnsTheStandInsMessages()
         {
             string msg = GSales.DeliveryReceipt_Validate(Param("DR-NONE", "SLSDRC"));
-            Assert.Equal("sp_validate_DeliveryReceipt: DR-NONE" + Environment.NewLine + "Document DR-NONE of type SLSDRC does not exist." + Environment.NewLine, msg);
+            Assert.Equal("sp_validate_DeliveryReceipt: Document DR-NONE of type SLSDRC does not exist." + Environment.NewLine, msg);
+            foreach (var validate in new Func<Gears.GearsParameter, string>[] { GSales.SalesQuotation_Validate, GSales.SalesOrder_Validate,
+                GSales.SalesInvoice_Validate, GSales.SalesReturn_Validate, GSales.SORevision_Validate, GSales.ChangeSODueDate_Validate, GSales.SalesForecast_Validate })
+                Assert.EndsWith(": Document DR-NONE of type SLSDRC does not exist." + Environment.NewLine, validate(Param("DR-NONE", "SLSDRC")));
         }
 
         [Fact]

@@ -327,7 +327,7 @@ namespace GearsSales
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
-                        msg = msg + (string.IsNullOrEmpty(xRow[0].ToString()) ? "" : xRow[0].ToString()) + Environment.NewLine;
+                        msg = msg + xRow[0].ToString() + Environment.NewLine;
                     }
                 }
             }
@@ -552,7 +552,7 @@ namespace GearsSales
                 {
                     foreach (DataRow xRow in dt.Rows)
                     {
-                        msg = msg + (string.IsNullOrEmpty(xRow[0].ToString()) ? "" : xRow[0].ToString()) + Environment.NewLine;
+                        msg = msg + xRow[0].ToString() + Environment.NewLine;
                     }
                 }
             }
